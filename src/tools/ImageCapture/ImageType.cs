@@ -25,6 +25,22 @@ namespace ImageCapture {
 		}
 
 
+		// The formats that the save dialog offers, in its filter's order
+		internal static void InitFormats() {
+			fmt = new ImageType[] {
+				new ImageType(ImageFormat.Bmp, "bmp", "Bitmap"),
+				new ImageType(ImageFormat.Jpeg, "jpg", "JPEG"),
+				new ImageType(ImageFormat.Gif, "gif", "GIF"),
+				new ImageType(ImageFormat.Tiff, "tif", "TIFF"),
+				new ImageType(ImageFormat.Png, "png", "PNG"),
+				new ImageType(ImageFormat.Icon, "ico", "Icon")
+			};
+			string[] filters = new string[fmt.Length];
+			for(int i = 0; i < fmt.Length; i++) filters[i] = fmt[i].filter;
+			fmtFilter = String.Join("|", filters);
+		}
+
+
 		internal static ImageType SetImageType(int i) {
 			if(fmt == null) InitFormats();
 			if(i < 0) i = 0;

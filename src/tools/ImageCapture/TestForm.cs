@@ -136,7 +136,7 @@ namespace ImageCapture {
 				     "You must open the viewport prior to capturing a view!");
 			} else {
 				CloseViewport();
-				capBM = Capture.Control(this, true, true);
+				capBM = Emxx.Capture.Control(this, true, true);
 				PicInCtl(curCtl, false);
 				capBMSaved = false;
 				Play("CaptureView.wav");
@@ -155,7 +155,7 @@ namespace ImageCapture {
 			if(UnsavedBM()) return;
 			CloseViewport();
 			DisposeImages();
-			capBM = entire ? Capture.Desktop() : Capture.DesktopWA(this);
+			capBM = entire ? Emxx.Capture.Desktop() : Emxx.Capture.DesktopWA(this);
 			PicInCtl(curCtl, false);
 			capBMSaved = false;
 			Play("CaptureDesktop.wav");
@@ -397,7 +397,7 @@ namespace ImageCapture {
 		}
 
 		private void miCaptureTI_Click(object sender, EventArgs e) {
-			capBM = Capture.Control(this, false, false);
+			capBM = Emxx.Capture.Control(this, false, false);
 			PicInCtl(curCtl, false);
 			capBMSaved = false;
 			Play("CaptureView.wav");

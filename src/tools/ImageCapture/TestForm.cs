@@ -52,7 +52,7 @@ namespace ImageCapture {
 
 		internal TestCapture() {
 			InitializeComponent();
-			soundDir = Environment.CurrentDirectory + @"\Sounds\";
+			soundDir = Path.Combine(Environment.CurrentDirectory, "Sounds") + Path.DirectorySeparatorChar;
 			imageDir = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
 			curCtl = panPic;
 			oldTKey = this.TransparencyKey;

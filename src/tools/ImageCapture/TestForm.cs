@@ -427,7 +427,6 @@ namespace ImageCapture {
 			if(capBM != null && !capBMSaved) miSave_Click(null, null);
 			Play("Signoff.wav");
 			Thread.Sleep(1000); // Hold it...
-			Application.Exit();
 		}
 
 

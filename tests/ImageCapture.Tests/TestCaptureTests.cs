@@ -180,6 +180,10 @@ namespace ImageCapture.Tests {
 			Click(f, "miLoad");
 			Assert.Equal(new Size(48, 48), f.Icon.Size);
 			Assert.Equal(new Size(300, 300), Picture(f).Size);
+			File.WriteAllText(file = NewFile("bad.png"), "not an image");
+			Choose(f, "ofd", file, 4);
+			Assert.ThrowsAny<Exception>(() => Click(f, "miLoad"));
+			f.ClientSize = new Size(200, 200); // refits no disposed picture
 			f.Dispose();
 		}
 
@@ -307,7 +311,7 @@ namespace ImageCapture.Tests {
 			Assert.Null(CapBM(f));
 			Click(f, "miCaptureTI");
 			Bitmap bm = CapBM(f);
-			foreach(string item in new string[] { "miLoad", "miCaptureDesktop", "miOpenViewport" }) {
+			foreach(string item in new string[] { "miLoad", "miCaptureDesktop", "miOpenViewport", "miCaptureTI" }) {
 				Assert.Equal("Please save or release your captured view or image.", Message(() => Click(f, item)));
 				Assert.Same(bm, CapBM(f));
 			}

@@ -397,6 +397,8 @@ namespace ImageCapture {
 		}
 
 		private void miCaptureTI_Click(object sender, EventArgs e) {
+			if(UnsavedBM()) return;
+			capBM = Dispose(capBM);
 			capBM = Emxx.Capture.Control(this, false, false);
 			PicInCtl(curCtl, false);
 			capBMSaved = false;
@@ -511,7 +513,7 @@ namespace ImageCapture {
 			int indx = filename.LastIndexOf(@"\");
 			sfd.InitialDirectory = indx <= 0 ? "" : filename.Substring(0, indx);
 			sfd.FileName = filename;
-			Dispose(capBM);
+			capBM = Dispose(capBM);
 			indx = filename.LastIndexOf(".") + 1;
 			string ext = ( indx > 0 && indx < filename.Length )
 			             ? filename.Substring(indx)
@@ -520,7 +522,7 @@ namespace ImageCapture {
 				this.Icon = new Icon(filename);
 				capBM = Icon.ToBitmap();
 			} else {
-				capBM = new Bitmap(Image.FromFile(filename));
+				using(Image img = Image.FromFile(filename)) capBM = new Bitmap(img);
 			}
 			PicInCtl(curCtl, false);
 			capBMSaved = true;

@@ -288,9 +288,13 @@ namespace ImageCapture.Tests {
 		[Fact]
 		public void CaptureTestImage_TakesTheWindowItself() {
 			TestCapture f = Show(new TestCapture());
+			f.Location = new Point(300, 300);
 			Click(f, "miCaptureTI");
 			Assert.Equal(f.Bounds.Size, CapBM(f).Size);
 			Assert.Equal(f.BackColor.ToArgb(), Pixel(CapBM(f), f.Width / 2, f.Height / 2));
+			Panel pic = Get<Panel>(f, "panPic");
+			Point c = new Point(pic.Width / 2, pic.Height / 2);
+			Assert.Equal(Pixel(Emxx.Capture.Control(pic, true, false), c.X, c.Y), Pixel(Emxx.Capture.Control(pic, false, false), c.X, c.Y));
 			f.Dispose();
 		}
 

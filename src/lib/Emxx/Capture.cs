@@ -26,7 +26,8 @@ namespace Emxx {
 
 		// The screen under c (its client area when client); hidden while read when hide
 		public static Bitmap Control(Control c, bool client, bool hide) {
-			Rectangle r = client ? c.RectangleToScreen(c.ClientRectangle) : c.Bounds;
+			Rectangle r = client ? c.RectangleToScreen(c.ClientRectangle)
+			            : c.Parent == null ? c.Bounds : c.Parent.RectangleToScreen(c.Bounds);
 			if(hide) {
 				c.Hide();
 				Application.DoEvents();

@@ -8,7 +8,7 @@ namespace ImageCapture {
 	/// A useful Image Type structure
 	/// </summary>
 
-	internal partial struct ImageType {
+	internal struct ImageType {
 		static ImageType[] fmt;
 		static int fmtIndex;
 		internal ImageFormat format;

@@ -580,14 +580,14 @@ namespace ImageCapture {
 			if(aspect) {
 				int w = ps.Width;
 				int h = ps.Height;
-				int ph = capBM.Width * h/capBM.Height;
-				int pw = capBM.Height * w/capBM.Width;
-				if(ph <= w) {
-					ps.Width = ph;
+				int pw = capBM.Width * h/capBM.Height;
+				int ph = capBM.Height * w/capBM.Width;
+				if(pw <= w) {
+					ps.Width = pw;
 					ps.Height = h;
 				} else {
 					ps.Width = w;
-					ps.Height = pw;
+					ps.Height = ph;
 				}
 			}
 			c.ClientSize = ps;
